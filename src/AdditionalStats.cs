@@ -29,8 +29,8 @@ namespace Bo
 					return "bugreport";
 				case WhatStats.StartupStats:
 					return "startupstats";
-				// Only BugReport and StartupStats map to a field name. Email reaches the default
-				// and throws, so a report of that type can never be constructed.
+				case WhatStats.Email:
+					return "email";
 				default:
 					throw new ArgumentOutOfRangeException("whatStats");
 			}

@@ -162,6 +162,9 @@ namespace Bo.Tests
 			new AdditionalStats(AdditionalStats.WhatStats.BugReport, true, "it's", "the log").Send(false);
 			sent = Received("/backoffice/report");
 			Assert.Equal(("1", "KEY-1", "HASH-1", "1", "it\\'s", "the log"), ((string)sent["bugreport"], (string)sent["key"], (string)sent["reghash"], (string)sent["registered"], (string)sent["reason"], (string)sent["log"]));
+
+			new AdditionalStats(AdditionalStats.WhatStats.Email, true, "", "").Send(false);
+			Assert.Equal("1", (string)Received("/backoffice/report")["email"]);
 		}
 
 		[Fact]
