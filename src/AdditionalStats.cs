@@ -51,8 +51,10 @@ namespace Bo
 			try
 			{
 				// Write the Request
-				System.IO.Stream strm = req.GetRequestStream();
-				strm.Write(sData, 0, sData.Length);
+				using (System.IO.Stream strm = req.GetRequestStream())
+				{
+					strm.Write(sData, 0, sData.Length);
+				}
 				using (WebResponse webResponse = req.GetResponse())
 				{
 					using (var streamReader = webResponse.GetResponseStream())
@@ -89,8 +91,8 @@ namespace Bo
 			var checkhash = Registration.ByteArrToString(Registration.CreateHash(rKey.ToString(), id));
 
 			// The type becomes the first field, set to 1, as in "startupstats=1&key=...". A check
-			// hash equal to the fixed constant is sent as an empty genhash. The key and the log go
-			// in as given, with no escaping.
+			// hash equal to the fixed constant is sent as an empty genhash. The key goes in as given;
+			// the reason and the log are form-encoded.
 			return string.Format("{0}=1&key={1}&reghash={2}&genhash={3}&mac={4}&language={5}&encoding={6}&labelid={7}&osver={8}&sixfour={9}&appver={10}&reason={11}&machineid={12}&registered={13}&log={14}",
 				mType,
 				rKey,
@@ -103,10 +105,10 @@ namespace Bo
 				Environment.OSVersion.Version,
 				BoolToString(Helper.Helper.Is64BitOS),
 				Helper.Helper.ApplicationVersionStr,
-				Helper.Helper.MySqlEscape(mReason),
+				WebUtility.UrlEncode(Helper.Helper.MySqlEscape(mReason)),
 				Helper.Helper.MySqlEscape(UnambiguousTags.GetUid()),
 				BoolToString(mRegistered),
-				mLog
+				WebUtility.UrlEncode(mLog)
 				);
 		}
 

@@ -240,8 +240,10 @@ namespace Bo
 			try
 			{
 				// Write the Request
-				Stream strm = req.GetRequestStream();
-				strm.Write(sData, 0, sData.Length);
+				using (Stream strm = req.GetRequestStream())
+				{
+					strm.Write(sData, 0, sData.Length);
+				}
 				using (WebResponse webResponse = req.GetResponse())
 				{
 					using (var streamReader = webResponse.GetResponseStream())

@@ -159,9 +159,9 @@ namespace Bo.Tests
 			Assert.Equal(("1", "unknown", "unknown", "0", "1001"), ((string)sent["startupstats"], (string)sent["key"], (string)sent["reghash"], (string)sent["registered"], (string)sent["labelid"]));
 
 			File.WriteAllLines(InAppData("registration"), ["KEY-1", "HASH-1"]);
-			new AdditionalStats(AdditionalStats.WhatStats.BugReport, true, "it's", "the log").Send(false);
+			new AdditionalStats(AdditionalStats.WhatStats.BugReport, true, "it's & so", "x=1&y+z 100%").Send(false);
 			sent = Received("/backoffice/report");
-			Assert.Equal(("1", "KEY-1", "HASH-1", "1", "it\\'s", "the log"), ((string)sent["bugreport"], (string)sent["key"], (string)sent["reghash"], (string)sent["registered"], (string)sent["reason"], (string)sent["log"]));
+			Assert.Equal(("1", "KEY-1", "HASH-1", "1", "it\\'s & so", "x=1&y+z 100%"), ((string)sent["bugreport"], (string)sent["key"], (string)sent["reghash"], (string)sent["registered"], (string)sent["reason"], (string)sent["log"]));
 
 			new AdditionalStats(AdditionalStats.WhatStats.Email, true, "", "").Send(false);
 			Assert.Equal("1", (string)Received("/backoffice/report")["email"]);
