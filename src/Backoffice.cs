@@ -36,7 +36,7 @@ namespace Bo
 
 		#endregion
 
-		public Backoffice(string p, bool @as)
+		public Backoffice(string key, bool applyConfig)
 		{
 			var lang = Helper.Helper.MyCultureInfo();
 			PostData = PostString;
@@ -44,14 +44,14 @@ namespace Bo
 
 				PostData += string.Format("&lang={0}", lang);
 
-			PostData += string.Format("&key={0}", p);
+			PostData += string.Format("&key={0}", key);
 
 			// The fetch happens before the cache is touched, so a good answer replaces the stored
 			// copy. A failed fetch leaves the file alone and falls back to it.
 			OnlineConfig = RemoteConfig();
-			string ilampadina = Helper.Helper.ReadVarsFromFile();
+			string vars = Helper.Helper.ReadVarsFromFile();
 
-			if (@as)
+			if (applyConfig)
 			{
                 LabelSetup.GetCustom1Key();
 
@@ -94,19 +94,19 @@ namespace Bo
 
 				// Only these links get the extra query from ReadVarsFromFile appended. The text
 				// fields and the install and uninstall links are copied unchanged.
-				Helper.Global.AboutUs = Worker2(OnlineConfig.AboutUs, ilampadina);
+				Helper.Global.AboutUs = AppendVars(OnlineConfig.AboutUs, vars);
                 Helper.Global.DelayTrialPopup = OnlineConfig.DelayTrialPopup;
                 Helper.Global.DelayTrialPopupByDays = OnlineConfig.DelayTrialPopupByDays;
 
                 Helper.Global.TrialWillLastDays = OnlineConfig.TrialWillLastDays;
 				Helper.Global.Trialenabled = OnlineConfig.Trialenabled;
-				Helper.Global.BuyLink = Worker2(OnlineConfig.BuyLink, ilampadina);
-				Helper.Global.Support = Worker2(OnlineConfig.Support, ilampadina);
-				Helper.Global.MainProductPage = Worker2(OnlineConfig.MainProductPage, ilampadina);
+				Helper.Global.BuyLink = AppendVars(OnlineConfig.BuyLink, vars);
+				Helper.Global.Support = AppendVars(OnlineConfig.Support, vars);
+				Helper.Global.MainProductPage = AppendVars(OnlineConfig.MainProductPage, vars);
 				Helper.Global.MainProductPageText = OnlineConfig.MainProductPageText;
 				Helper.Global.Linkafterinstall = OnlineConfig.Linkafterinstall;
 				Helper.Global.Linkafteruninstall = OnlineConfig.Linkafteruninstall;
-				Helper.Global.RenewLink = Worker2(OnlineConfig.RenewLink, ilampadina);
+				Helper.Global.RenewLink = AppendVars(OnlineConfig.RenewLink, vars);
                 Helper.Global.SplashPopupTime = !OnlineConfig.SplashPopupTime.HasValue ? DateTime.MinValue : OnlineConfig.SplashPopupTime.Value;
                 Helper.Global.ForceUpdate = OnlineConfig.ForceUpdate;
                 Helper.Global.PushUpdate = OnlineConfig.PushUpdate;
@@ -127,18 +127,18 @@ namespace Bo
 			}
 		}
 
-		private string Worker2(string p, string @as)
+		private string AppendVars(string link, string vars)
 		{
-			if (string.IsNullOrEmpty(p))
+			if (string.IsNullOrEmpty(link))
 			{
-				return p;
+				return link;
 			}
-			if (!string.IsNullOrEmpty(@as))
+			if (!string.IsNullOrEmpty(vars))
 			{
-                return string.Format("{0}{1}", p, p.Contains("?") ? @as.Replace("?", "&") : @as);
+                return string.Format("{0}{1}", link, link.Contains("?") ? vars.Replace("?", "&") : vars);
 			}
 
-		    return p;
+		    return link;
 		}
 
 		public string UninstallLink => OnlineConfig?.Linkafteruninstall;
@@ -178,9 +178,9 @@ namespace Bo
 			{
 				string json = JsonConvert.SerializeObject(OnlineConfig);
 				Crypto crypto = new Crypto();
-				using (var sr = new StreamWriter(ConfigPath, false))
+				using (var sw = new StreamWriter(ConfigPath, false))
 				{
-					sr.Write(crypto.EncryptStringAes(json));
+					sw.Write(crypto.EncryptStringAes(json));
 				}
 			}
 			catch (Exception ex)
@@ -225,9 +225,9 @@ namespace Bo
 		}
 
 		/// <summary>
-		/// p marks the retry. The first failure retries once, and the second logs and returns null.
+		/// retry marks the second attempt. The first failure retries once, and the second logs and returns null.
 		/// </summary>
-		private string Request(bool p)
+		private string Request(bool retry)
 		{
 			var req = WebRequest.Create(LabelSetup.BackofficeLink);
 			var sData = Encoding.UTF8.GetBytes(PostData);
@@ -246,9 +246,9 @@ namespace Bo
 				}
 				using (WebResponse webResponse = req.GetResponse())
 				{
-					using (var streamReader = webResponse.GetResponseStream())
+					using (var responseStream = webResponse.GetResponseStream())
 					{
-						using (var sr = new StreamReader(streamReader))
+						using (var sr = new StreamReader(responseStream))
 						{
 							return sr.ReadToEnd();
 						}
@@ -257,7 +257,7 @@ namespace Bo
 			}
 			catch (Exception ex)
 			{
-				if (p)
+				if (retry)
 				{
 					Logger.AppendLine(ex.Message, "Request", true);
 					return null;
