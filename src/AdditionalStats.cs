@@ -13,17 +13,17 @@ namespace Bo
 		private string mLog;
 		private bool mRegistered;
 
-		public AdditionalStats(WhatStats p, bool @as, string by, string @do)
+		public AdditionalStats(WhatStats whatStats, bool registered, string reason, string log)
 		{
-			mType = Stats(p);
-			mRegistered = @as;
-			mReason = by;
-			mLog = @do;
+			mType = Stats(whatStats);
+			mRegistered = registered;
+			mReason = reason;
+			mLog = log;
 		}
 
-		private string Stats(WhatStats p)
+		private string Stats(WhatStats whatStats)
 		{
-			switch (p)
+			switch (whatStats)
 			{
 				case WhatStats.BugReport:
 					return "bugreport";
@@ -57,9 +57,9 @@ namespace Bo
 				}
 				using (WebResponse webResponse = req.GetResponse())
 				{
-					using (var streamReader = webResponse.GetResponseStream())
+					using (var responseStream = webResponse.GetResponseStream())
 					{
-						using (System.IO.StreamReader sr = new System.IO.StreamReader(streamReader))
+						using (System.IO.StreamReader sr = new System.IO.StreamReader(responseStream))
 						{
 							sr.ReadToEnd();
 						}
@@ -112,9 +112,9 @@ namespace Bo
 				);
 		}
 
-		private static string BoolToString(bool p)
+		private static string BoolToString(bool value)
 		{
-			return p ? "1" : "0";
+			return value ? "1" : "0";
 		}
 
 		public enum WhatStats
