@@ -88,7 +88,7 @@ namespace Bo
 
 			var id = Helper.Helper.ComputerId;
 
-			var checkhash = Registration.ByteArrToString(Registration.CreateHash(rKey.ToString(), id));
+			var checkhash = Registration.ByteArrToString(Registration.CreateHash(rKey, id));
 
 			// The type becomes the first field, set to 1, as in "startupstats=1&key=...". A check
 			// hash equal to the fixed constant is sent as an empty genhash. The key goes in as given;
@@ -96,11 +96,11 @@ namespace Bo
 			return string.Format("{0}=1&key={1}&reghash={2}&genhash={3}&mac={4}&language={5}&encoding={6}&labelid={7}&osver={8}&sixfour={9}&appver={10}&reason={11}&machineid={12}&registered={13}&log={14}",
 				mType,
 				rKey,
-				Helper.Helper.MySqlEscape(rHash?.ToString()),
+				Helper.Helper.MySqlEscape(rHash),
 				checkhash == "24121719145182112214247227371141711511624221218561452619335158" ? "" : checkhash,
 				id,
 				Helper.Helper.MyCultureInfo(),
-				Helper.Helper.MySqlEscape(System.Text.Encoding.Default.EncodingName),
+				Helper.Helper.MySqlEscape(Encoding.Default.EncodingName),
 				LabelSetup.LabelId,
 				Environment.OSVersion.Version,
 				BoolToString(Helper.Helper.Is64BitOS),
